@@ -114,6 +114,7 @@ namespace AssetManagement
         private void InitializeComponent()
         {
             this.Load += new System.EventHandler(this.Page_Load);
+            this.Error += new System.EventHandler(this.Page_Error);
         }
         #endregion
         #region private methods

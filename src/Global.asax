@@ -1,0 +1,1 @@
+<%@ Application Inherits="AssetManagement.Global" Language="C#" %>
