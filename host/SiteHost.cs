@@ -52,7 +52,8 @@ internal class ListenerWorkerRequest : SimpleWorkerRequest
     }
 
     public override string GetHttpVerbName() { return context.Request.HttpMethod; }
-    public override string GetHttpVersion() { return "HTTP/" + context.Request.ProtocolVersion; }
+    // HTTP/1.0 to System.Web, so that it leaves the framing of a flushed response to the listener.
+    public override string GetHttpVersion() { return "HTTP/1.0"; }
     public override string GetRawUrl() { return context.Request.RawUrl; }
     public override string GetRemoteAddress() { return context.Request.RemoteEndPoint.Address.ToString(); }
     public override int GetRemotePort() { return context.Request.RemoteEndPoint.Port; }
