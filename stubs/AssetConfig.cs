@@ -1,4 +1,4 @@
-// Stand-in for Ektron.ASM.AssetConfig: the data types, the web.config section, the asset
+// Stand-in for .ASM.AssetConfig: the data types, the web.config section, the asset
 // servers registry and the asset records that src/ reads and writes. Written from its callers.
 using System;
 using System.Collections.Generic;

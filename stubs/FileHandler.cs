@@ -1,4 +1,4 @@
-// Stand-in for Ektron.ASM.FileHandler: the load-balanced file request between asset servers.
+// Stand-in for .ASM.FileHandler: the load-balanced file request between asset servers.
 // The peer server is named by the appSetting "LoadBalancePeer" (a base URL of the peer site).
 using System;
 using System.Configuration;

@@ -1,4 +1,4 @@
-// Stand-in for Ektron.ASM.PluginManager: the asset store that the service hands its work to.
+// Stand-in for .ASM.PluginManager: the asset store that the service hands its work to.
 // Assets live on the file system under DocumentManagerData.Instance.StorageLocation, one folder
 // per asset, with their records in the AssetStore data file there. Written from its callers in src/.
 using System;

@@ -1,6 +1,6 @@
 // Stand-ins for small pieces of the maker's libraries that src/ uses:
-// Ektron.WindowsServices.Common, Ektron.Storage, Ektron.Cms.CookieEncryption,
-// Ektron.FileSync.Common, Ektron.ASM.Documents.Util and Ektron.ASM.AssetConfig.Utilities.
+// .WindowsServices.Common, .Storage, .Cms.CookieEncryption,
+// .FileSync.Common, .ASM.Documents.Util and .ASM.AssetConfig.Utilities.
 // Written from their callers in src/ only.
 using System;
 using System.IO;
