@@ -416,7 +416,7 @@ namespace AssetManagement
             DataUtil.AssetMgtConfigRW.AcquireWriterLock(30000);
             try
             {
-                System.Configuration.Configuration configFile = WebConfigurationManager.OpenWebConfiguration(path);
+                System.Configuration.Configuration configFile = WebConfigurationManager.OpenMappedWebConfiguration(new WebConfigurationFileMap { VirtualDirectories = { { path, new VirtualDirectoryMapping(System.Web.Hosting.HostingEnvironment.MapPath(path), true) } } }, path);
                 DocumentManagerData docmgrData = configFile.GetSection("DocumentManagerData") as DocumentManagerData;
                 // this is done so that the encoding is maintained correctly.
                 docmgrData.CatalogLoc = DocumentManagerData.Instance.CatalogLoc;

@@ -13,7 +13,7 @@ def test_server_ids_hold_this_server():
 
 
 import os
-import shutil
+import subprocess
 import tempfile
 import uuid
 
@@ -174,16 +174,20 @@ def config():
     return {text(c, "ConfigType"): text(c, "ConfigData") for c in items(call("GetConfigData"), "AssetManagementConfig")}
 
 
-def test_config_set_get_and_user_domain():
+def test_config_saved_and_kept_over_restart():
     assert call("SetConfigData", assetConfigArray=("AssetManagementConfig", [
         {"ConfigType": "UserDomain", "ConfigData": "corp", "ConfigReadOnly": False}])).text == "true"
     assert config()["UserDomain"] == "corp"
     assert call("GetUserDomain").text == "corp"
+    # The saved Web.config starts the site again, whole: settings, handlers and database.
+    subprocess.run(["bash", ".ci/site", "stop"], check=True)
+    subprocess.run(["bash", ".ci/site"], check=True)
     forced = items(call("GetForceReadConfigData", forceReadConfig=True), "AssetManagementConfig")
     assert {text(c, "ConfigType"): text(c, "ConfigData") for c in forced}["UserDomain"] == "corp"
-    # Mono's configuration save keeps only the sections it has loaded (see README): put the rest back.
-    shutil.copy("src/Web.config", os.path.join(os.environ["SITE_DIR"], "Web.config"))
-    get("AssetManagementService.asmx")
+    test_service_page_lists_web_methods()
+    test_server_ids_hold_this_server()
+    from test_pages import poll
+    assert poll("get_content_ids") == (200, b"<EktResponse></EktResponse>")
 
 
 def test_metadata_types_and_folder_metadata():
