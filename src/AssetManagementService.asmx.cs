@@ -518,12 +518,18 @@ namespace AssetManagement
         [WebMethod]
         public CopyMultipleResult[] CopyMultipleWithStates(string[] assetIDs, string[] folderPaths, AssetStatus[] states, int[] isPrivateAsset)
         {
-            for (int index = 0; index < assetIDs.Length; index++)
+            bool requestIsLocal = RequestIsLocal();
+            if (requestIsLocal)
             {
-                Utilities.CheckStringNotNullEmpty(assetIDs[index], "Asset Identification");
+                for (int index = 0; index < assetIDs.Length; index++)
+                {
+                    Utilities.CheckStringNotNullEmpty(assetIDs[index], "Asset Identification");
+                }
+
+                return new PluginHandler().CopyMultipleWithStates(assetIDs, folderPaths, states, isPrivateAsset);
             }
 
-            return new PluginHandler().CopyMultipleWithStates(assetIDs, folderPaths, states, isPrivateAsset);
+            return null;
         }
 
         /// <summary>
@@ -954,7 +960,7 @@ namespace AssetManagement
             }
         }
 
-        private bool IsValidLoginToken(string userId, string uniqueId)
+        internal static bool IsValidLoginToken(string userId, string uniqueId)
         {
             DatabaseProviderFactory factory = new DatabaseProviderFactory();
             Database dba = factory.CreateDefault();

@@ -630,6 +630,9 @@ namespace AssetManagement
         [WebMethod]
         public CopyMultipleResult[] CopyMultipleWithStates(string[] assetIDs, string[] folderPaths, AssetStatus[] states, int[] isPrivateAsset)
         {
+            if (RequestIsLocal() == false)
+                return null;
+
             for (int i = 0; i < assetIDs.Length; i++)
                 Utilities.CheckStringNotNullEmpty(assetIDs[i], "Asset Identification");
             PluginHandler plugInHandler = new PluginHandler();

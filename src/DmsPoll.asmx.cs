@@ -122,7 +122,7 @@ namespace AssetManagement
             }
         }
 
-        private bool IsValidLoginToken(string userId, string uniqueId)
+        internal static bool IsValidLoginToken(string userId, string uniqueId)
         {
             DatabaseProviderFactory factory = new DatabaseProviderFactory();
             Database dataBase = factory.CreateDefault();

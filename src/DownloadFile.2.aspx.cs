@@ -106,10 +106,15 @@ namespace AssetManagement
             //Fetch the Transformation id
             this.transID = HttpUtility.HtmlEncode(Request.QueryString["TID"]);
 
-            // If the transformation id is not blank and is different from the id of the asset, delete the same from the storage.
+            // If the transformation id is not blank and is different from the id of the asset, delete the same from the storage,
+            // only where it lies inside the storage location.
             if ((this.transID != null) && (this.transID != "") && (this.transID.IndexOf(this.assetID) < 0))
             {
-                Ektron.Storage.StorageClient.Context.File.Delete(this.transID);
+                string transPath = Path.GetFullPath(Path.Combine(DocumentManagerData.Instance.StorageLocation, this.transID));
+                if (transPath.StartsWith(Path.GetFullPath(DocumentManagerData.Instance.StorageLocation)))
+                {
+                    Ektron.Storage.StorageClient.Context.File.Delete(transPath);
+                }
             }
 
             if (!(this.Page.IsPostBack))
@@ -259,10 +264,14 @@ namespace AssetManagement
             while (fileSize > 0)
             {
                 length = sourceFile.Read(file, 0, bufferSize);
+                if (length <= 0)
+                {
+                    break;
+                }
                 Response.OutputStream.Write(file, 0, length);
                 Response.Flush();
                 //Update the File Size
-                fileSize -= bufferSize;
+                fileSize -= length;
             }
 
             try
@@ -343,7 +352,9 @@ namespace AssetManagement
             }
             else
             {
-                if ((this.userID == "0") || (this.siteID == ""))
+                if (string.IsNullOrEmpty(this.userID) || (this.userID == "0") || string.IsNullOrEmpty(this.siteID)
+                    || string.IsNullOrEmpty(Request.QueryString["unique_id"])
+                    || !DmsPoll.IsValidLoginToken(this.userID, Request.QueryString["unique_id"]))
                 {
                     throw new UnauthorizedAccessException("You do not have access to the requested resource only logged in users can access private resources");
                 }

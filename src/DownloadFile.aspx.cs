@@ -55,7 +55,12 @@ namespace AssetManagement
             transID = HttpUtility.HtmlEncode(Request.QueryString["TID"]);
             if (transID != null && transID != "" && transID.IndexOf(assetID) < 0)
             {
-                Ektron.Storage.StorageClient.Context.File.Delete(transID);
+                // The transformation file is deleted only where it lies inside the storage location.
+                string transPath = Path.GetFullPath(Path.Combine(DocumentManagerData.Instance.StorageLocation, transID));
+                if (transPath.StartsWith(Path.GetFullPath(DocumentManagerData.Instance.StorageLocation)))
+                {
+                    Ektron.Storage.StorageClient.Context.File.Delete(transPath);
+                }
             }
             if (!Page.IsPostBack)
             {
@@ -195,9 +200,13 @@ namespace AssetManagement
                 while (fileSize > 0)
                 {
                     length = sourceFile.Read(buffer, 0, bufferSize);
+                    if (length <= 0)
+                    {
+                        break;
+                    }
                     Response.OutputStream.Write(buffer, 0, length);
                     Response.Flush();
-                    fileSize -= bufferSize;
+                    fileSize -= length;
                 }
             }
             try
@@ -231,8 +240,8 @@ namespace AssetManagement
 
         }
         /// <summary>
-        /// This method extracts the userID and the siteID from the cookie
-        /// This is a double check method
+        /// This method extracts the userID and the siteID from the cookie,
+        /// or checks the query's user against its login token in the database
         /// </summary>
         private void AuthenticateUser()
         {
@@ -264,7 +273,9 @@ namespace AssetManagement
                     throw new System.UnauthorizedAccessException("You do not have access to the requested resource only logged in users can access private resources");
                 }
             }
-            else if (userID == "0" || siteID == "")
+            else if (string.IsNullOrEmpty(userID) || userID == "0" || string.IsNullOrEmpty(siteID)
+                || string.IsNullOrEmpty(Request.QueryString["unique_id"])
+                || !DmsPoll.IsValidLoginToken(userID, Request.QueryString["unique_id"]))
             {
                 throw new System.UnauthorizedAccessException("You do not have access to the requested resource only logged in users can access private resources");
             }

@@ -132,24 +132,25 @@ namespace AssetManagement
         /// </summary>
         public static void ReadConfiguration(string machineName)
         {
-           // Settings are read and written under a shared reader lock, with a 30000 ms timeout.
-           // WriteConfiguration takes the writer lock, so a save cannot interleave with this load.
+           // Settings are read and written under the writer lock, with a 30000 ms timeout, so two
+           // first requests, or a save in WriteConfiguration, cannot interleave with this load.
            // If the lock cannot be had in time, the call throws before the try block, so the
            // finally block never releases a lock that was not taken.
-           DataUtil.AssetMgtConfigRW.AcquireReaderLock(30000);
+           DataUtil.AssetMgtConfigRW.AcquireWriterLock(30000);
             try
             {
-                // The full load and the server registration run only once per application domain,
-                // because _docManagement is static. Later calls only refresh the request fields
+                // The full load and the server registration run once per application domain, and
+                // again after a forced read, because _docManagement is static. Later calls only refresh the request fields
                 // when the site URL changes, then reapply the trailing slashes and republish the
                 // instance.
                 if(_docManagement == null)
                 {
                     System.Configuration.Configuration config = WebConfigurationManager.OpenWebConfiguration(UrlHelper.GetApplicationPath());
                     _docManagement = config.GetSection("DocumentManagerData") as DocumentManagerData;
-                    // FillRequestDetails writes into _docManagement. It therefore assumes
-                    // GetSection returned the section; if the section is absent, this call fails
-                    // before the null check below is reached.
+                    // FillRequestDetails writes into _docManagement, so an absent section fails
+                    // here with the initialization error.
+                    if (_docManagement == null)
+                        throw new Exception("Initialization exception make sure AssetManagement.Config is at web application root");
                     FillRequestDetails();
 
                     //fill blank configs
@@ -195,9 +196,9 @@ namespace AssetManagement
             }
             finally
             {
-                DataUtil.AssetMgtConfigRW.ReleaseReaderLock();
+                DataUtil.AssetMgtConfigRW.ReleaseWriterLock();
             }
-            // This check runs after the lock is released, so the exception never leaves the reader
+            // This check runs after the lock is released, so the exception never leaves the writer
             // lock held.
             if (_docManagement == null)
             {
@@ -312,17 +313,24 @@ namespace AssetManagement
 
         public static AssetManagementConfig[] GetConfiguration(bool forceReadConfig)
         {
-            // A forced read replaces the instance from the web configuration and resolves the
-            // server ID by host name. It bypasses ReadConfiguration, so the request paths and
-            // trailing slashes are not filled in on this path.
+            // A forced read loads the instance again from the web configuration through
+            // ReadConfiguration, under the writer lock, so the request paths and trailing slashes
+            // are filled in as on the first request, and resolves the server ID by host name.
             if (forceReadConfig)
             {
-                System.Configuration.Configuration config = WebConfigurationManager.OpenWebConfiguration(UrlHelper.GetApplicationPath());
-                DocumentManagerData.Instance = config.GetSection("DocumentManagerData") as DocumentManagerData;
+                DataUtil.AssetMgtConfigRW.AcquireWriterLock(30000);
+                try
+                {
+                    _docManagement = null;
+                    ReadConfiguration(Ektron.WindowsServices.Common.ServiceConfiguration.GetHostName());
 
-                //get "correct" serverid for each machine, different conditions..
-                DocumentManagerData.Instance.ServerID = GetServerId();
-
+                    //get "correct" serverid for each machine, different conditions..
+                    DocumentManagerData.Instance.ServerID = GetServerId();
+                }
+                finally
+                {
+                    DataUtil.AssetMgtConfigRW.ReleaseWriterLock();
+                }
             }
 
             return GetConfiguration();
@@ -444,9 +452,10 @@ namespace AssetManagement
             try
             {
                 System.Configuration.Configuration config = WebConfigurationManager.OpenWebConfiguration(path);
-                // The section is read fresh from the file at the given path. The live values are
-                // then copied onto it, so only these fields are saved back.
-                DocumentManagerData _docManagement = config.GetSection("DocumentManagerData") as DocumentManagerData;
+                // The section is read fresh from the file at the given path into the static
+                // _docManagement. The live values are then copied onto it, so only these fields
+                // are saved back.
+                _docManagement = config.GetSection("DocumentManagerData") as DocumentManagerData;
                 _docManagement.CatalogLoc = DocumentManagerData.Instance.CatalogLoc;
                 _docManagement.CatalogName = DocumentManagerData.Instance.CatalogName;
                 _docManagement.DomainName = DocumentManagerData.Instance.DomainName;
@@ -464,10 +473,10 @@ namespace AssetManagement
                 // file.
                 config.Save(ConfigurationSaveMode.Modified);
 
-                // After the save, the section object read from the file becomes the live instance.
-                // FixDocManagement then works on the static _docManagement field, not on this new
-                // instance.
+                // After the save, the section object read from the file becomes the live instance,
+                // and gets the request details and trailing slashes.
                 DocumentManagerData.Instance = _docManagement;
+                FillRequestDetails();
                 FixDocManagement();
             }
             finally

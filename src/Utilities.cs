@@ -129,12 +129,16 @@ namespace AssetManagement
         /// </summary>
         public static void ReadConfiguration(string machineName)
         {
-            DataUtil.AssetMgtConfigRW.AcquireReaderLock(30000);
+            DataUtil.AssetMgtConfigRW.AcquireWriterLock(30000);
             try
             {
                 if (_docManagement == null)
                 {
                     _docManagement = WebConfigurationManager.OpenWebConfiguration(Ektron.ASM.AssetConfig.Utilities.UrlHelper.GetApplicationPath()).GetSection("DocumentManagerData") as DocumentManagerData;
+                    if (_docManagement == null)
+                    {
+                        throw new Exception("Initialization exception make sure AssetManagement.Config is at web application root");
+                    }
                     FillRequestDetails();
 
                     if (_docManagement.UserDomain == "")
@@ -171,7 +175,7 @@ namespace AssetManagement
             }
             finally
             {
-                DataUtil.AssetMgtConfigRW.ReleaseReaderLock();
+                DataUtil.AssetMgtConfigRW.ReleaseWriterLock();
             }
             if (_docManagement == null)
             {
@@ -291,9 +295,18 @@ namespace AssetManagement
         public static AssetManagementConfig[] GetConfiguration(bool forceReadConfig)
         {
             if (forceReadConfig == true)
-            {      // Load configuration from config file.
-                DocumentManagerData.Instance = WebConfigurationManager.OpenWebConfiguration(Ektron.ASM.AssetConfig.Utilities.UrlHelper.GetApplicationPath()).GetSection("DocumentManagerData") as DocumentManagerData;
-                DocumentManagerData.Instance.ServerID = GetServerId();
+            {      // Load configuration from config file, as on the first request, under the writer lock.
+                DataUtil.AssetMgtConfigRW.AcquireWriterLock(30000);
+                try
+                {
+                    _docManagement = null;
+                    ReadConfiguration(ServiceConfiguration.GetHostName());
+                    DocumentManagerData.Instance.ServerID = GetServerId();
+                }
+                finally
+                {
+                    DataUtil.AssetMgtConfigRW.ReleaseWriterLock();
+                }
             }
             return GetConfiguration();
         }
@@ -432,7 +445,9 @@ namespace AssetManagement
                 docmgrData.ServerID = DocumentManagerData.Instance.ServerID;
                 docmgrData.ServicePort = DocumentManagerData.Instance.ServicePort;
                 configFile.Save(ConfigurationSaveMode.Modified);
-                DocumentManagerData.Instance = docmgrData; // cant with a new object, but some config properties need to be re-written
+                // the saved section becomes the live instance; the request details and trailing slashes are written into it
+                DocumentManagerData.Instance = _docManagement = docmgrData;
+                FillRequestDetails();
                 FixDocManagement();
             }
             finally

@@ -29,12 +29,12 @@ def _xml(value):
     return escape(str(value))
 
 
-def call(method, **params):
-    """Calls a web method of AssetManagementService by SOAP; returns its result element,
+def call(method, page="AssetManagementService.asmx", **params):
+    """Calls a web method of AssetManagementService by SOAP at page; returns its result element,
     or raises RuntimeError with the fault's text."""
     body = ('<?xml version="1.0" encoding="utf-8"?><soap:Envelope xmlns:soap="http://schemas.xmlsoap.org/soap/envelope/">'
             '<soap:Body><%s xmlns="%s">%s</%s></soap:Body></soap:Envelope>' % (method, NS, _xml(params), method))
-    request = urllib.request.Request(BASE + "AssetManagementService.asmx", body.encode(), {
+    request = urllib.request.Request(BASE + page, body.encode(), {
         "Content-Type": "text/xml; charset=utf-8", "SOAPAction": '"%s/%s"' % (NS, method)})
     try:
         with urllib.request.urlopen(request, timeout=120) as response:

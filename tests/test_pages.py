@@ -37,7 +37,7 @@ def test_dmspoll_refuses_wrong_or_missing_token():
 
 def test_download_streams_asset_to_logged_in_user():
     asset_id = new_asset(b"download me")
-    status, body = get("DownloadFile.aspx?ID=%s&user_id=7&site_id=1" % asset_id)
+    status, body = get("DownloadFile.aspx?ID=%s&user_id=7&site_id=1&unique_id=%d" % (asset_id, TOKEN))
     assert (status, body) == (200, b"download me")
     assert get("DownloadFile.aspx?ID=%s" % asset_id, cookie="ecm=user_id=7&site_id=1&unique_id=5") == (200, b"download me")
 
@@ -45,6 +45,9 @@ def test_download_streams_asset_to_logged_in_user():
 def test_download_refuses_anonymous_user():
     asset_id = new_asset()
     for path, cookie in (("DownloadFile.aspx?ID=%s&user_id=0&site_id=1" % asset_id, None),
+                         ("DownloadFile.aspx?ID=%s" % asset_id, None),
+                         ("DownloadFile.aspx?ID=%s&user_id=7&site_id=1" % asset_id, None),
+                         ("DownloadFile.aspx?ID=%s&user_id=7&site_id=1&unique_id=999" % asset_id, None),
                          ("DownloadFile.aspx?ID=%s" % asset_id, "ecm=user_id=0&site_id=1&unique_id=5"),
                          ("DownloadFile.aspx?ID=%s" % asset_id, "ecm=user_id=7&site_id=1&unique_id=0")):
         status, body = get(path, cookie)
@@ -52,5 +55,5 @@ def test_download_refuses_anonymous_user():
 
 
 def test_download_of_missing_asset_fails():
-    status, body = get("DownloadFile.aspx?ID=no-such-asset&user_id=7&site_id=1")
+    status, body = get("DownloadFile.aspx?ID=no-such-asset&user_id=7&site_id=1&unique_id=%d" % TOKEN)
     assert status == 403 and b"Error" in body

@@ -15,7 +15,19 @@ def test_server_ids_hold_this_server():
 import os
 import subprocess
 import tempfile
+import threading
 import uuid
+
+
+def test_first_requests_at_once_register_this_server_once():
+    from test_pages import sql
+    subprocess.run(["bash", ".ci/site", "stop"], check=True)
+    sql("delete from asset_server")
+    subprocess.run(["bash", ".ci/site"], check=True)
+    threads = [threading.Thread(target=call, args=("GetAllServerIDs",)) for _ in range(8)]
+    [t.start() for t in threads]
+    [t.join() for t in threads]
+    assert len(items(call("GetAllServerIDs"), "string")) == 1
 
 
 def new_asset(content=b"hello asset", name="report.txt", state="CheckedIn", meta=None):
@@ -96,6 +108,11 @@ def test_copy_replace_and_copies():
                         states=("AssetStatus", ["Staged"]), isPrivateAsset=("int", [1])), "CopyMultipleResult")
     copy = info(text(copies[0], "NewAssetID"))
     assert (text(copy, "AssetStatus"), text(copy, "FolderPath")) == ("Staged", "/f")
+    # The remote endpoint AssetManagement.asmx copies nothing.
+    with open(os.path.join(os.environ["SITE_DIR"], "AssetManagement.asmx"), "w") as f:
+        f.write('<%@ WebService Language="C#" Class="AssetManagement.AssetManagementService" %>')
+    assert items(call("CopyMultipleWithStates", page="AssetManagement.asmx", assetIDs=("string", [original]), folderPaths=("string", ["/f"]),
+                      states=("AssetStatus", ["Staged"]), isPrivateAsset=("int", [1])), "CopyMultipleResult") == []
 
 
 def test_delete():
