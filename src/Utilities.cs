@@ -146,21 +146,21 @@ namespace AssetManagement
                         _docManagement.UserDomain = machineName;
                     }
 
-                    ServerData msender = new ServerData();
-                    msender = msender.GetServerData(machineName);
+                    ServerData server = new ServerData();
+                    server = server.GetServerData(machineName);
 
-                    if (msender == null)
+                    if (server == null)
                     {
-                        msender = new ServerData();
-                        msender.Identification = ConfigManager.GetNameForStore();
-                        msender.PdfCallbackUrl = "";
-                        msender.SiteAddress = machineName;
-                        msender.Active = true;
-                        msender.DateModified = DateTime.UtcNow;
-                        msender.Create();
+                        server = new ServerData();
+                        server.Identification = ConfigManager.GetNameForStore();
+                        server.PdfCallbackUrl = "";
+                        server.SiteAddress = machineName;
+                        server.Active = true;
+                        server.DateModified = DateTime.UtcNow;
+                        server.Create();
                     }
 
-                    _docManagement.ServerID = msender.Identification;
+                    _docManagement.ServerID = server.Identification;
                 }
                 else if (_docManagement.RequestUrl != Ektron.ASM.AssetConfig.Utilities.UrlHelper.GetSiteUrl())
                 {
@@ -476,21 +476,21 @@ namespace AssetManagement
         }
         private static string GetServerId()
         {
-            ServerData msender = new ServerData();
-            msender = msender.GetServerData(ServiceConfiguration.GetHostName());
+            ServerData server = new ServerData();
+            server = server.GetServerData(ServiceConfiguration.GetHostName());
 
-            if (msender == null)
+            if (server == null)
             {
-                msender = new ServerData();
-                msender.Identification = ConfigManager.GetNameForStore();
-                msender.PdfCallbackUrl = "";
-                msender.SiteAddress = ServiceConfiguration.GetHostName();
-                msender.Active = true;
-                msender.DateModified = DateTime.UtcNow;
-                msender.Create();
+                server = new ServerData();
+                server.Identification = ConfigManager.GetNameForStore();
+                server.PdfCallbackUrl = "";
+                server.SiteAddress = ServiceConfiguration.GetHostName();
+                server.Active = true;
+                server.DateModified = DateTime.UtcNow;
+                server.Create();
             }
 
-            return msender.Identification;
+            return server.Identification;
         }
         #endregion
     }
