@@ -94,7 +94,7 @@ namespace AssetManagement
             Exception error = Server.GetLastError().GetBaseException();
             string formatError = "<br><b>Error: </b>" + HttpUtility.HtmlEncode(error.Message)
                 + "<br>" + HttpUtility.HtmlEncode(Request.Url.ToString());
-            Response.Write(formatError.ToString());
+            Response.Write(formatError);
             Response.StatusCode = 403;
             Server.ClearError();
         }
@@ -161,16 +161,14 @@ namespace AssetManagement
                 }
                 else
                 {
-                    Stream fileInFileSystem;
                     try
                     {
                         using (Stream fileInStream = StorageClient.Context.File.DownloadStream(filePath))
                         {
-                            fileInFileSystem = (Stream)fileInStream;
-                            fileSize = fileInFileSystem.Length;
+                            fileSize = fileInStream.Length;
 
                             InitializeWriteResponse();
-                            WriteFileData(fileInFileSystem);
+                            WriteFileData(fileInStream);
                         }
                     }
                     catch (Exception ex)
