@@ -374,7 +374,6 @@ namespace AssetManagement
         {
             Utilities.CheckStringNotNullEmpty(assetID, "Asset Identification");
 
-            Uri callerUri = Context.Request.Url;
             AssetData assetData = new AssetData();
 
             switch (instanceType)
@@ -429,10 +428,8 @@ namespace AssetManagement
 
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string s = ex.Message;
-
                 return false;
             }
         }
@@ -647,13 +644,13 @@ namespace AssetManagement
         }
 
         #region Metadata Management
-        object StringToEnum(Type t, string Value)
+        object StringToEnum(Type t, string value)
         {
-            foreach (System.Reflection.FieldInfo i in t.GetFields())
+            foreach (System.Reflection.FieldInfo field in t.GetFields())
             {
-                if (i.Name.ToLower() == Value.ToLower())
+                if (field.Name.ToLower() == value.ToLower())
                 {
-                    return i.GetValue(null);
+                    return field.GetValue(null);
                 }
             }
             return null;
@@ -963,15 +960,14 @@ namespace AssetManagement
         internal static bool IsValidLoginToken(string userId, string uniqueId)
         {
             DatabaseProviderFactory factory = new DatabaseProviderFactory();
-            Database dba = factory.CreateDefault();
+            Database database = factory.CreateDefault();
 
-            System.Data.Common.DbCommand cmd = dba.GetStoredProcCommand("get_authenticateinfo");
-            dba.AddInParameter(cmd, "inUserId", DbType.Int64, long.Parse(userId));
-            dba.AddInParameter(cmd, "inLoginToken", DbType.Int32, int.Parse(uniqueId));
+            System.Data.Common.DbCommand cmd = database.GetStoredProcCommand("get_authenticateinfo");
+            database.AddInParameter(cmd, "inUserId", DbType.Int64, long.Parse(userId));
+            database.AddInParameter(cmd, "inLoginToken", DbType.Int32, int.Parse(uniqueId));
             try
             {
-                IDataReader dr;
-                using (dr = dba.ExecuteReader(cmd))
+                using (IDataReader dr = database.ExecuteReader(cmd))
                 {
 
                     if (dr.Read())

@@ -479,8 +479,6 @@ namespace AssetManagement
         {
             Utilities.CheckStringNotNullEmpty(assetID, "Asset Identification");
             
-            Uri uri = HttpContext.Current.Request.Url;
-            
             AssetData assetData = new AssetData();
 
             switch(instanceType)
@@ -550,9 +548,8 @@ namespace AssetManagement
                     return true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string str = ex.Message;
                 return false;
             }
         }
@@ -778,13 +775,13 @@ namespace AssetManagement
         }
        
 
-        private object StringToEnum(Type t, string Value)
+        private object StringToEnum(Type t, string value)
         {
-            foreach (System.Reflection.FieldInfo fi in t.GetFields())
+            foreach (System.Reflection.FieldInfo field in t.GetFields())
             {
-                if (fi.Name.ToLower() == Value.ToLower())
+                if (field.Name.ToLower() == value.ToLower())
                 {
-                    return fi.GetValue(null);
+                    return field.GetValue(null);
                 }
             }
             return null;
