@@ -345,60 +345,60 @@ namespace AssetManagement
             // The array length comes from AssetManagementConfig.ConfigCount, but 12 slots are
             // filled here (0 to 11). ConfigCount must be at least 12, or the assignments throw
             // IndexOutOfRangeException.
-            AssetManagementConfig[] ConfigData = new AssetManagementConfig[(int)AssetManagementConfig.ConfigCount];
-            ConfigData[0] = new AssetManagementConfig();
-            ConfigData[0].ConfigType = ConfigType.StorageLocation;
-            ConfigData[0].ConfigData = (string)DocumentManagerData.Instance.StorageLocation;
-            ConfigData[0].ConfigReadOnly = true;
-            ConfigData[1] = new AssetManagementConfig();
-            ConfigData[1].ConfigType = ConfigType.WebShareDir ;
-            ConfigData[1].ConfigData = (string)DocumentManagerData.Instance.WebShareDir;
-            ConfigData[1].ConfigReadOnly = true;
-            ConfigData[2] = new AssetManagementConfig();
-            ConfigData[2].ConfigType = ConfigType.CatalogName ;
-            ConfigData[2].ConfigData = (string)DocumentManagerData.Instance.CatalogName;
-            ConfigData[2].ConfigReadOnly = true;
-            ConfigData[3] = new AssetManagementConfig();
-            ConfigData[3].ConfigType = ConfigType.CatalogLoc ;
-            ConfigData[3].ConfigData = (string)DocumentManagerData.Instance.CatalogLoc;
-            ConfigData[3].ConfigReadOnly = true;
-            ConfigData[4] = new AssetManagementConfig();
-            ConfigData[4].ConfigType = ConfigType.DomainName;
-            ConfigData[4].ConfigData = (string)DocumentManagerData.Instance.DomainName;
-            ConfigData[4].ConfigReadOnly = false;
-            ConfigData[5] = new AssetManagementConfig();
-            ConfigData[5].ConfigType = ConfigType.FileTypes ;
-            ConfigData[5].ConfigData = (string)DocumentManagerData.Instance.FileTypes;
-            ConfigData[5].ConfigReadOnly = false;
-            ConfigData[6] = new AssetManagementConfig();
-            ConfigData[6].ConfigType = ConfigType.AdministratorContactNumber;
+            AssetManagementConfig[] arrConfigData = new AssetManagementConfig[AssetManagementConfig.ConfigCount];
+            arrConfigData[0] = new AssetManagementConfig();
+            arrConfigData[0].ConfigType = ConfigType.StorageLocation;
+            arrConfigData[0].ConfigData = DocumentManagerData.Instance.StorageLocation;
+            arrConfigData[0].ConfigReadOnly = true;
+            arrConfigData[1] = new AssetManagementConfig();
+            arrConfigData[1].ConfigType = ConfigType.WebShareDir ;
+            arrConfigData[1].ConfigData = DocumentManagerData.Instance.WebShareDir;
+            arrConfigData[1].ConfigReadOnly = true;
+            arrConfigData[2] = new AssetManagementConfig();
+            arrConfigData[2].ConfigType = ConfigType.CatalogName ;
+            arrConfigData[2].ConfigData = DocumentManagerData.Instance.CatalogName;
+            arrConfigData[2].ConfigReadOnly = true;
+            arrConfigData[3] = new AssetManagementConfig();
+            arrConfigData[3].ConfigType = ConfigType.CatalogLoc ;
+            arrConfigData[3].ConfigData = DocumentManagerData.Instance.CatalogLoc;
+            arrConfigData[3].ConfigReadOnly = true;
+            arrConfigData[4] = new AssetManagementConfig();
+            arrConfigData[4].ConfigType = ConfigType.DomainName;
+            arrConfigData[4].ConfigData = DocumentManagerData.Instance.DomainName;
+            arrConfigData[4].ConfigReadOnly = false;
+            arrConfigData[5] = new AssetManagementConfig();
+            arrConfigData[5].ConfigType = ConfigType.FileTypes ;
+            arrConfigData[5].ConfigData = DocumentManagerData.Instance.FileTypes;
+            arrConfigData[5].ConfigReadOnly = false;
+            arrConfigData[6] = new AssetManagementConfig();
+            arrConfigData[6].ConfigType = ConfigType.AdministratorContactNumber;
             // AdministratorContactNumber and LastAccessTriggerTime are always reported as empty
             // strings.
-            ConfigData[6].ConfigData = string.Empty;
-            ConfigData[6].ConfigReadOnly = false;
-            ConfigData[7] = new AssetManagementConfig();
-            ConfigData[7].ConfigType = ConfigType.InstalledVersion;
-            ConfigData[7].ConfigData = (string)DocumentManagerData.Instance.InstalledVersion;
-            ConfigData[7].ConfigReadOnly = true;
-            ConfigData[8] = new AssetManagementConfig();
-            ConfigData[8].ConfigType = ConfigType.LastAccessTriggerTime;
-            ConfigData[8].ConfigData = string.Empty;
-            ConfigData[8].ConfigReadOnly = false;
-            ConfigData[9] = new AssetManagementConfig();
-            ConfigData[9].ConfigType =ConfigType.UserDomain;
-            ConfigData[9].ConfigData = (string)DocumentManagerData.Instance.UserDomain;
-            ConfigData[9].ConfigReadOnly = false;
-            ConfigData[10] = new AssetManagementConfig();
-            ConfigData[10].ConfigType = ConfigType.LoadBalanced;
+            arrConfigData[6].ConfigData = string.Empty;
+            arrConfigData[6].ConfigReadOnly = false;
+            arrConfigData[7] = new AssetManagementConfig();
+            arrConfigData[7].ConfigType = ConfigType.InstalledVersion;
+            arrConfigData[7].ConfigData = DocumentManagerData.Instance.InstalledVersion;
+            arrConfigData[7].ConfigReadOnly = true;
+            arrConfigData[8] = new AssetManagementConfig();
+            arrConfigData[8].ConfigType = ConfigType.LastAccessTriggerTime;
+            arrConfigData[8].ConfigData = string.Empty;
+            arrConfigData[8].ConfigReadOnly = false;
+            arrConfigData[9] = new AssetManagementConfig();
+            arrConfigData[9].ConfigType =ConfigType.UserDomain;
+            arrConfigData[9].ConfigData = DocumentManagerData.Instance.UserDomain;
+            arrConfigData[9].ConfigReadOnly = false;
+            arrConfigData[10] = new AssetManagementConfig();
+            arrConfigData[10].ConfigType = ConfigType.LoadBalanced;
             // LoadBalanced is sent as the text of its integer value, for example "1".
             // WriteConfiguration parses it back with int.Parse.
-            ConfigData[10].ConfigData = ((int)DocumentManagerData.Instance.LoadBalanced).ToString();
-            ConfigData[10].ConfigReadOnly = false;
-            ConfigData[11] = new AssetManagementConfig();
-            ConfigData[11].ConfigType = ConfigType.PDFGenerator;
-            ConfigData[11].ConfigData = (string)DocumentManagerData.Instance.PdfGenerator;
-            ConfigData[11].ConfigReadOnly = false;
-            return ConfigData;
+            arrConfigData[10].ConfigData = DocumentManagerData.Instance.LoadBalanced.ToString();
+            arrConfigData[10].ConfigReadOnly = false;
+            arrConfigData[11] = new AssetManagementConfig();
+            arrConfigData[11].ConfigType = ConfigType.PDFGenerator;
+            arrConfigData[11].ConfigData = DocumentManagerData.Instance.PdfGenerator;
+            arrConfigData[11].ConfigReadOnly = false;
+            return arrConfigData;
 
         }
         /// <summary>
