@@ -896,45 +896,45 @@ namespace AssetManagement
                     throw new System.UnauthorizedAccessException("CMS User should be logged in to perform this operation");
                 }
 
-                string cKeyCD = user_id_long.ToString() + "_" + unique_id_int.ToString() + "#CD#;";
-                string cKeyCU = user_id_long.ToString() + "_" + unique_id_int.ToString() + "#CU#;";
-                string dictKey = String.Format("{0}_{1}_MapMeta", user_id_long, unique_id_int);
+                string uploadqueue = user_id_long.ToString() + "_" + unique_id_int.ToString() + "#CD#;";
+                string updatequeue = user_id_long.ToString() + "_" + unique_id_int.ToString() + "#CU#;";
+                string uploadMappingKey = String.Format("{0}_{1}_MapMeta", user_id_long, unique_id_int);
 
                 string action = context.Request.QueryString["action"];
                 switch (action)
                 {
                     case "clear_ids":
-                        if (System.Runtime.Caching.MemoryCache.Default.Contains(cKeyCD))
+                        if (System.Runtime.Caching.MemoryCache.Default.Contains(uploadqueue))
                         {
-                            System.Runtime.Caching.MemoryCache.Default.Remove(cKeyCD);
+                            System.Runtime.Caching.MemoryCache.Default.Remove(uploadqueue);
                             // remove map meta cache if it is not used yet
-                            if (System.Runtime.Caching.MemoryCache.Default.Contains(dictKey))
-                                System.Runtime.Caching.MemoryCache.Default.Remove(dictKey);
+                            if (System.Runtime.Caching.MemoryCache.Default.Contains(uploadMappingKey))
+                                System.Runtime.Caching.MemoryCache.Default.Remove(uploadMappingKey);
                         }
 
-                        if (System.Runtime.Caching.MemoryCache.Default.Contains(cKeyCU))
+                        if (System.Runtime.Caching.MemoryCache.Default.Contains(updatequeue))
                         {
-                            System.Runtime.Caching.MemoryCache.Default.Remove(cKeyCU);
+                            System.Runtime.Caching.MemoryCache.Default.Remove(updatequeue);
                         }
 
                         break;
                     case "get_content_ids":
-                        string strRet = "";
-                        if (System.Runtime.Caching.MemoryCache.Default[cKeyCU] != null)
+                        string queue = "";
+                        if (System.Runtime.Caching.MemoryCache.Default[updatequeue] != null)
                         {
-                            strRet = (string)System.Runtime.Caching.MemoryCache.Default[cKeyCU];
+                            queue = (string)System.Runtime.Caching.MemoryCache.Default[updatequeue];
 
-                            strRet += ",";
+                            queue += ",";
                         }
 
-                        if (System.Runtime.Caching.MemoryCache.Default[cKeyCD] != null)
+                        if (System.Runtime.Caching.MemoryCache.Default[uploadqueue] != null)
                         {
-                            strRet += (string)System.Runtime.Caching.MemoryCache.Default[cKeyCD];
+                            queue += (string)System.Runtime.Caching.MemoryCache.Default[uploadqueue];
                         }
 
-                        strRet = "<EktResponse>" + strRet + "</EktResponse>";
+                        queue = "<EktResponse>" + queue + "</EktResponse>";
 
-                        context.Response.Write(strRet);
+                        context.Response.Write(queue);
                         break;
 
                     case "is_uploading":
